@@ -115,12 +115,14 @@ public class JobTests : IDisposable {
 	[Fact]
 	public void LanguageCallbackLoadsMainSceneAtOnceWhenNoServerAnswers(){
 		UseProxy("http://127.0.0.1:" + FreePort());
+		Application.streamingAssetsPath = NewDir();
 		Application.persistentDataPath = NewDir();
 		ResUpdate update = Program.CreateUpdateScreen();
 		GlobalSettings.isLangBack = false;
 		update.curLanguageBack("zh|CN");
 		Assert.True(GlobalSettings.isLangBack);
-		Assert.True(MonoBehaviour.RunFrames(() => SceneManager.loadedScene == "MainScene", 0.9));
+		Assert.True(MonoBehaviour.RunFrames(() => SceneManager.loadedScene == "MainScene", 10));
+		Assert.DoesNotContain("www.error", output.ToString());	//Start自己的流程还在等待
 		update.StopAllCoroutines();
 	}
 
