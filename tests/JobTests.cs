@@ -155,7 +155,8 @@ public class JobTests : IDisposable {
 			assert(not ok and err:find('arguments'))
 			ok, err = pcall(m.addTouchEventListener, m, 5)
 			assert(not ok and err:find('string expected'))");
-		foreach(string ev in new[] { "On_TouchStart", "On_DragStart", "On_TouchStart2Fingers", "On_Pinch", "On_LongTapStart", "On_SimpleTap", "On_DoubleTap" }){
+		string[] events = { "On_TouchStart", "On_DragStart", "On_TouchStart2Fingers", "On_Pinch", "On_LongTapStart", "On_SimpleTap", "On_DoubleTap" };
+		foreach(string ev in events){
 			HedgehogTeam.EasyTouch.EasyTouch.Raise(ev, new HedgehogTeam.EasyTouch.Gesture());
 		}
 		lua.DoString(@"
@@ -168,7 +169,9 @@ public class JobTests : IDisposable {
 			TouchManager.instance = nil
 			assert(TouchManager.instance == nil)
 			TouchManager.instance = m");
-		HedgehogTeam.EasyTouch.EasyTouch.Raise("On_TouchStart", new HedgehogTeam.EasyTouch.Gesture());
+		foreach(string ev in events){
+			HedgehogTeam.EasyTouch.EasyTouch.Raise(ev, new HedgehogTeam.EasyTouch.Gesture());
+		}
 		Assert.Equal("Touch\nTouch\n2Fingers\nPinch\nLongTap\nSampleTap\nSampleTap\nLongTap\n", output.ToString());
 		UnityEngine.Object.Destroy(TouchManager.instance);
 		lua.DoString("assert(TouchManager.instance == nil)");
