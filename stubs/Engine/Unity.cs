@@ -74,8 +74,6 @@ namespace UnityEngine
 		public GameObject gameObject;
 	}
 
-	public class Behaviour : Component {}
-
 	public class Coroutine {
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
@@ -83,7 +81,7 @@ namespace UnityEngine
 		internal WWW www;
 	}
 
-	public class MonoBehaviour : Behaviour {
+	public class MonoBehaviour : Component {
 		internal static List<MonoBehaviour> pendingStarts = new List<MonoBehaviour>();
 		private static List<Coroutine> running = new List<Coroutine>();
 		private static Stopwatch clock = Stopwatch.StartNew();
