@@ -155,10 +155,12 @@ public class JobTests : IDisposable {
 			assert(not ok and err:find('arguments'))
 			ok, err = pcall(m.addTouchEventListener, m, 5)
 			assert(not ok and err:find('string expected'))");
-		string[] events = { "On_TouchStart", "On_DragStart", "On_TouchStart2Fingers", "On_Pinch", "On_LongTapStart", "On_SimpleTap", "On_DoubleTap" };
-		foreach(string ev in events){
-			HedgehogTeam.EasyTouch.EasyTouch.Raise(ev, new HedgehogTeam.EasyTouch.Gesture());
+		void RaiseAll(){
+			foreach(string ev in new[] { "On_TouchStart", "On_DragStart", "On_TouchStart2Fingers", "On_Pinch", "On_LongTapStart", "On_SimpleTap", "On_DoubleTap" }){
+				HedgehogTeam.EasyTouch.EasyTouch.Raise(ev, new HedgehogTeam.EasyTouch.Gesture());
+			}
 		}
+		RaiseAll();
 		lua.DoString(@"
 			local m = TouchManager.instance
 			m:On_LongTapStart(last)
@@ -169,9 +171,7 @@ public class JobTests : IDisposable {
 			TouchManager.instance = nil
 			assert(TouchManager.instance == nil)
 			TouchManager.instance = m");
-		foreach(string ev in events){
-			HedgehogTeam.EasyTouch.EasyTouch.Raise(ev, new HedgehogTeam.EasyTouch.Gesture());
-		}
+		RaiseAll();
 		Assert.Equal("Touch\nTouch\n2Fingers\nPinch\nLongTap\nSampleTap\nSampleTap\nLongTap\n", output.ToString());
 		UnityEngine.Object.Destroy(TouchManager.instance);
 		lua.DoString("assert(TouchManager.instance == nil)");
