@@ -86,7 +86,7 @@ public class ResUpdate : MonoBehaviour {
 				dlProgressNum.text = "正在解压资源 " + 0 + "%";
 				while(!isLocalZipFinish){
 					yield return new WaitForFixedUpdate();
-					float dlP = LocalZipHaseFiles * 1.0f / LocalZipTotleFiles;
+					float dlP = LocalZipTotleFiles > 0 ? LocalZipHaseFiles * 1.0f / LocalZipTotleFiles : 0;
 					dlProgressNum.text = "正在解压资源 " + Mathf.FloorToInt(dlP * 100) + "%";
 					dlProgressSlider.value = dlP;
 					dlIcon.anchoredPosition = new Vector2(dlProgressSlider.value * dlSliderFillArea.rect.width, 0);
@@ -227,7 +227,15 @@ public class ResUpdate : MonoBehaviour {
 		HttpWebRequest mRequest = (HttpWebRequest)HttpWebRequest.Create(u);
 		mRequest.Method = "GET";        
 		mRequest.ContentType = "application/x-www-form-urlencoded";
-		HttpWebResponse wr = (HttpWebResponse)mRequest.GetResponse();
+		HttpWebResponse wr;
+		try {
+			wr = (HttpWebResponse)mRequest.GetResponse();
+		} catch (WebException e) {
+			//下载失败：记下错误，继续下一个文件
+			Util.Log("downloadError:" + e.ToString());
+			DownLoadRes();
+			yield break;
+		}
 		Stream sIn = wr.GetResponseStream();
 		string dir = Path.GetDirectoryName(Util.DataPath + filename);
 		if(!Directory.Exists(dir)){
@@ -240,7 +248,16 @@ public class ResUpdate : MonoBehaviour {
 			//将数据写入内存并继续转为zip存本地
 			byte[] buffer = new byte[size];
 			while (fileDlSize < length) {
-				int r = sIn.Read(buffer, 0, buffer.Length);
+				int r = 0;
+				try {
+					r = sIn.Read(buffer, 0, buffer.Length);
+				} catch (IOException e) {
+					Util.Log("downloadError:" + e.ToString());
+				}
+				//连接提前断开：不再等剩下的数据
+				if(r <= 0){
+					break;
+				}
 				fileDlSize += r;
 				stream.Write(buffer, 0, r);
 				haveDlLen += r;

@@ -77,7 +77,13 @@ public class TEPHPClient : MonoBehaviour {
 			try {
 				if(tempRequest.requestCbFun != null)
 				{
-					byte[] resData = Convert.FromBase64String(result);
+					//请求失败或不是base64：把原文交给回调，状态为0
+					byte[] resData = Encoding.UTF8.GetBytes(result);
+					try {
+						if(statue == 1) resData = Convert.FromBase64String(result);
+					} catch (FormatException) {
+						statue = 0;
+					}
 					tempRequest.requestCbFun.Call(statue,  new LuaByteBuffer(resData));	//回调
 				}
 			} catch (Exception e) {
@@ -101,7 +107,7 @@ public class TEPHPClient : MonoBehaviour {
 		MemoryStream ms = new MemoryStream();
 		ProtobufSerializer net_s = new ProtobufSerializer();
 		net_s.Serialize(ms, packet);
-		return ms.GetBuffer();
+		return ms.ToArray();
 	}
 }
 

@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using ICSharpCode.SharpZipLib.Zip;
 using LuaFramework;
 using LuaInterface;
@@ -113,6 +114,33 @@ public class JobTests : IDisposable {
 	}
 
 	[Fact]
+	public void UpdateGoesOnToMainSceneWhenADownloadFails(){
+		//一次回答一个请求的代理：cut.zip 只发出一部分就断开，没有 lost.zip
+		TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
+		proxy.Start();
+		Task.Run(() => {
+			while(true){
+				using(Socket s = proxy.AcceptSocket()){
+					byte[] buffer = new byte[4096];
+					string request = Encoding.ASCII.GetString(buffer, 0, s.Receive(buffer));
+					string body = request.Contains("verfiles") ? "cut.txt|x|100\nlost.txt|x|1\n" : "0123456789";
+					string head = request.Contains("lost") ? "404 Not Found" : "200 OK";
+					s.Send(Encoding.ASCII.GetBytes("HTTP/1.1 " + head + "\r\nContent-Length: " + (request.Contains("cut") ? 100 : body.Length) + "\r\n\r\n" + body));
+				}
+			}
+		});
+		UseProxy("http://" + proxy.LocalEndpoint);
+		Application.streamingAssetsPath = NewDir();
+		Application.persistentDataPath = NewDir();
+		ResUpdate update = Program.CreateUpdateScreen();
+		update.curLanguageBack("zh|CN");
+		Assert.True(MonoBehaviour.RunFrames(() => SceneManager.loadedScene == "MainScene", 10));
+		Assert.Contains("zipError", output.ToString());
+		update.StopAllCoroutines();
+		proxy.Stop();
+	}
+
+	[Fact]
 	public void LanguageCallbackLoadsMainSceneAtOnceWhenNoServerAnswers(){
 		UseProxy("http://127.0.0.1:" + FreePort());
 		Application.streamingAssetsPath = NewDir();
@@ -129,14 +157,18 @@ public class JobTests : IDisposable {
 	[Fact]
 	public void PhpRequestsAreAnsweredInOrder(){
 		string url = StartServer(NewDir());
-		UseProxy(url);
 		LuaState lua = Program.StartMainScene();
 		lua.DoString("function onPhp(code, data) print(code .. ':' .. data) end");
 		TEPHPClient client = TEPHPClient.getInstance();
+		UseProxy("http://127.0.0.1:" + FreePort());	//没有服务器：请求失败也要回调
+		client.pushPHPRequestToQuene(new TEPHPRequest(new LuaByteBuffer(Encoding.UTF8.GetBytes("lost")), url + "/api.php", lua.GetFunction("onPhp")));
+		Assert.True(MonoBehaviour.RunFrames(() => output.ToString().Contains("0:"), 10));
+		UseProxy(url);
 		client.pushPHPRequestToQuene(new TEPHPRequest(new LuaByteBuffer(Encoding.UTF8.GetBytes("first")), url + "/api.php", lua.GetFunction("onPhp")));
+		client.pushPHPRequestToQuene(new TEPHPRequest(new LuaByteBuffer(new byte[0]), url + "/api.php", lua.GetFunction("onPhp")) { requestData = Encoding.UTF8.GetBytes("not base64!") });
 		client.pushPHPRequestToQuene(new TEPHPRequest(new LuaByteBuffer(Encoding.UTF8.GetBytes("second")), url + "/api.php", lua.GetFunction("onPhp")));
 		Assert.True(MonoBehaviour.RunFrames(() => output.ToString().Contains("1:second"), 10));
-		Assert.Equal("1:first\n1:second\n", output.ToString());
+		Assert.Matches("^0:.+\n1:first\n0:not base64!\n1:second\n$", output.ToString());
 	}
 
 	[Fact]
