@@ -66,13 +66,13 @@ public class StaticDataManger
 			strBuild.Replace(s, string.Empty);
 		}
 
-		strBuild.Replace(splitStr, (char)65535 + string.Empty);
+		strBuild.Replace(splitStr, char.MaxValue + string.Empty);
 		string strList = strBuild.ToString();
 		if(strList.Equals("null") || strBuild.Length == 0){
 			return new List<string>();
 		}
 
-		List<string> retList = new List<string>(strList.Split((char)65535));
+		List<string> retList = new List<string>(strList.Split(char.MaxValue));
 		return retList;
 	}
 }
