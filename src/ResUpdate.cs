@@ -52,8 +52,6 @@ public class ResUpdate : MonoBehaviour {
 
 	//java回调
 	public void curLanguageBack(string objStr){
-		SystemLanguage curLan = Application.systemLanguage;
-
 		string[] lanArray = objStr.Split('|');
 		string curStr = lanArray[0].Remove(1);
 
@@ -133,7 +131,6 @@ public class ResUpdate : MonoBehaviour {
 		//增加随机数的目的是为了 避免客户端读取上次版本的缓存文件。所以每次请求文件，需要额外带上个随机数，DateTime.Now当前时间做后缀即可
 		string verFileURL = resPath + "verfiles.txt?v=" + random;
 		Debug.Log("-----update url" + verFileURL);
-		string message = string.Empty;
 		WWW www = new WWW(verFileURL);
 
 		yield return www;
@@ -158,7 +155,6 @@ public class ResUpdate : MonoBehaviour {
 				Debug.Log(">>>>> skip file outside data path: " + fileName);
 				continue;
 			}
-			string fileUrl = resPath + "/" + fileName + "?v=" + random;
 			bool canUpdate = true;
 
 			//本地存在文件
