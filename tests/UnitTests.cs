@@ -4,7 +4,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class RuleTests {
+public class UnitTests {
 	[Fact]
 	public void ValuesRoundTripAndZeroDecodesAsZero(){
 		Assert.Equal(12345, StaticDataManger.DesValue(StaticDataManger.EnValue(12345)));

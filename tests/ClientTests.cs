@@ -14,11 +14,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class JobTests : IDisposable {
+public class ClientTests : IDisposable {
 	private Process server;
 	private StringWriter output = new StringWriter();
 
-	public JobTests(){
+	public ClientTests(){
 		Console.SetOut(output);
 		SceneManager.loadedScene = null;
 	}
